@@ -32,9 +32,9 @@ namespace BraviLor.Scripts.Utilities
         public static float SnapAngle(this float angle, float snapDegrees = 90f)
         {
             // Rounds to the nearest multiple, ties going down: with 90, 44 snaps to 0 and 46 to
-            // 90. For negative angles the remainder is negative, so the result always rounds
-            // toward the nearest lower-or-equal path, e.g. -60 snaps to 0.
-            var m = angle % snapDegrees;
+            // 90. The remainder is brought into [0, snapDegrees) first, so negative angles round
+            // the same way, e.g. -60 snaps to -90.
+            var m = (angle % snapDegrees + snapDegrees) % snapDegrees;
             return m <= snapDegrees * 0.5f ? angle - m : angle + snapDegrees - m;
         }
     }

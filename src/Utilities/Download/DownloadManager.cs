@@ -41,6 +41,13 @@ namespace BraviLor.Scripts.Utilities.Download
             while (true)
             {
                 var results = await Download(downloadItems, cancellationToken);
+                // Null when authentication or the size request failed; that failure is already
+                // reported.
+                if (results == null)
+                {
+                    return false;
+                }
+
                 // Only failed results are returned by Download, so an empty sequence means every
                 // item succeeded.
                 var contentToken = results.Any();
@@ -111,9 +118,9 @@ namespace BraviLor.Scripts.Utilities.Download
             try
             {
                 var results = await Task.WhenAll(tasks);
-                // Task.WhenAll keeps input order, but only results carrying an exception are
-                // passed on to the retry loop.
-                return results.Where(result => result.Exception != null); // Return all non-successful results
+                // Task.WhenAll keeps input order; only results that did not complete are passed on
+                // to the retry loop.
+                return results.Where(result => !result.IsCompleted); // Return all non-successful results
             }
             catch (Exception e)
             {
@@ -226,8 +233,8 @@ namespace BraviLor.Scripts.Utilities.Download
             var downloadQueueCurrentSize = _downloadQueue.Sum(item => item.DownloadedBytes);
             
             // Decimal division avoids integer truncation, e.g. 512 of 2048 bytes gives 0.25. A
-            // total of zero throws DivideByZeroException.
-            var progress = (decimal)downloadQueueCurrentSize / _downloadQueueSize;
+            // total of zero gives 0.
+            var progress = _downloadQueueSize == 0 ? 0 : (decimal)downloadQueueCurrentSize / _downloadQueueSize;
             var statusProgress = new DownloadStatus
             {
                 Progress = Mathf.Clamp01((float)progress),

@@ -1,0 +1,7 @@
+namespace BraviLor.Scripts.Models
+{
+    public class CachedAsset
+    {
+        public string DownloadUrl { get; set; }
+    }
+}

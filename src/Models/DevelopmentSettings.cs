@@ -1,0 +1,7 @@
+namespace BraviLor.Scripts.Models
+{
+    public class DevelopmentSettings
+    {
+        public string Name { get; set; }
+    }
+}

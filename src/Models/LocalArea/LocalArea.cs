@@ -1,0 +1,7 @@
+namespace BraviLor.Scripts.Models.LocalArea
+{
+    public class LocalArea
+    {
+        public string Name { get; set; }
+    }
+}

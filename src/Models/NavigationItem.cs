@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace BraviLor.Scripts.Models
+{
+    public class NavigationItem
+    {
+        public List<NavigationItem> SubNodes { get; set; }
+    }
+}

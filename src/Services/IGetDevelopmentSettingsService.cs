@@ -1,0 +1,8 @@
+using BraviLor.Scripts.Models;
+
+namespace BraviLor.Scripts.Services
+{
+    public interface IGetDevelopmentSettingsService : IService<DevelopmentSettings>
+    {
+    }
+}

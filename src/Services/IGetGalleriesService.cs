@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+using BraviLor.Scripts.Models.Property;
+
+namespace BraviLor.Scripts.Services
+{
+    public interface IGetGalleriesService : IService<List<Gallery>>
+    {
+    }
+}

@@ -1,0 +1,8 @@
+using BraviLor.Scripts.Models.LocalArea;
+
+namespace BraviLor.Scripts.Services
+{
+    public interface IGetLocalAreaService : IService<LocalArea>
+    {
+    }
+}
