@@ -91,7 +91,7 @@ namespace BraviLor.Scripts.Example
                         return 1;
                 }
             }
-            catch (HttpRequestException e)
+            catch (Exception e) when (e is HttpRequestException or IOException)
             {
                 Console.WriteLine(e.Message);
                 return 1;
