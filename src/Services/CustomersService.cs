@@ -40,8 +40,8 @@ namespace BraviLor.Scripts.Services
         }
 
         /// <summary>
-        /// Only a 400 response counts as failure and returns its body as the error. Every other
-        /// status, including 5xx, reports success. Network exceptions propagate to the caller.
+        /// Any status that is not a success counts as failure and returns its body as the error.
+        /// Network exceptions propagate to the caller.
         /// </summary>
         public async Task<CreateCustomerApiResult> CreateCustomer(string email, string name, string surname, string developmentRegistrationKey)
         {
@@ -61,7 +61,7 @@ namespace BraviLor.Scripts.Services
                 
                 var json = JsonConvert.SerializeObject(customer);
                 var response = await httpClient.PostAsync(url, new StringContent(json, Encoding.UTF8, "application/json"));
-                if (response.StatusCode == System.Net.HttpStatusCode.BadRequest)
+                if (!response.IsSuccessStatusCode)
                 {
                     return new CreateCustomerApiResult
                     {

@@ -47,8 +47,8 @@ namespace BraviLor.Scripts.Services
         /// </summary>
         public async Task<GetCustomerFavouritesApiResult> GetCustomerFavourites(string email, string registrationKey)
         {
-            // The email is appended to the path without escaping.
-            var url = _settingsService.AppSettings.ApiUrl + "v2/GetCustomerFavourites/" + email;
+            // The email is escaped as one path segment.
+            var url = _settingsService.AppSettings.ApiUrl + "v2/GetCustomerFavourites/" + Uri.EscapeDataString(email);
             var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Registration-Key", registrationKey);
             var apiResult = new GetCustomerFavouritesApiResult

@@ -24,8 +24,8 @@ namespace BraviLor.Scripts.Services
 
         /// <summary>
         /// Each id is loaded at most once, from the local cache or the web API depending on app
-        /// settings. If a second call for the same id runs while the first is still awaiting, Add
-        /// throws on the duplicate key.
+        /// settings. A second call for the same id that runs while the first is still awaiting
+        /// loads it again and replaces the stored copy.
         /// </summary>
         public async Task<DevelopmentSettings> Get(DevelopmentInfo developmentInfo)
         {
@@ -45,7 +45,7 @@ namespace BraviLor.Scripts.Services
                 settings = await GetFromWebApi(developmentInfo);
             }
 
-            _developmentSettings.Add(developmentId, settings);
+            _developmentSettings[developmentId] = settings;
             return settings;
         }
 
@@ -62,7 +62,7 @@ namespace BraviLor.Scripts.Services
                 "api/v1/GetDevelopmentSettings" +
                 $"/{developmentId}/{_settingsService.AppSettings.IgnoreLockState}";
 
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             
             try

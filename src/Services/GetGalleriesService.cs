@@ -44,7 +44,7 @@ namespace BraviLor.Scripts.Services
                 galleries = await GetFromWebApi(developmentInfo);
             }
             
-            _galleries.Add(developmentId, galleries);
+            _galleries[developmentId] = galleries;
             return galleries;
         }
 
@@ -55,7 +55,7 @@ namespace BraviLor.Scripts.Services
             var url = $"{_settingsService.AppSettings.ApiUrl}api/v1/GetGalleries/{developmentId}" +
                       $"/{_settingsService.AppSettings.IgnoreLockState}";
 
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             
             try

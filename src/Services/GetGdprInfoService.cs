@@ -50,7 +50,7 @@ namespace BraviLor.Scripts.Services
             }
 
 
-            _gdprInfos.Add(developmentId, gdprInfo);
+            _gdprInfos[developmentId] = gdprInfo;
             return gdprInfo;
         }
 
@@ -60,7 +60,7 @@ namespace BraviLor.Scripts.Services
             // No lock-state segment is sent here, unlike the other development requests.
             var url = $"{_settingsService.AppSettings.ApiUrl}api/v1/GetGdprInformation/{developmentId}";
 
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             
             try

@@ -22,7 +22,7 @@ namespace BraviLor.Scripts.Services
         }
 
         /// <summary>
-        /// At most one load per id; a concurrent duplicate call fails on Add.
+        /// One load per id, unless a concurrent call for the same id loads it again.
         /// </summary>
         public async Task<LocalArea> Get(DevelopmentInfo developmentInfo)
         {
@@ -42,7 +42,7 @@ namespace BraviLor.Scripts.Services
                 localArea = await GetFromWebApi(developmentInfo);
             }
 
-            _localAreas.Add(developmentId, localArea);
+            _localAreas[developmentId] = localArea;
             return localArea;
         }
 
@@ -58,7 +58,7 @@ namespace BraviLor.Scripts.Services
             var url = $"{_settingsService.AppSettings.ApiUrl}api/v1/GetLocalArea/{developmentId}" +
                       $"/{_settingsService.AppSettings.IgnoreLockState}";
 
-            var httpClient = new HttpClient();
+            using var httpClient = new HttpClient();
             httpClient.DefaultRequestHeaders.Add("Registration-Key", developmentInfo.RegistrationKey);
             
             try

@@ -8,39 +8,38 @@ namespace BraviLor.Scripts.Utilities
     public static class StringExtensions
     {
         /// <summary>
-        /// Extension matching is case-insensitive; a null or extensionless string gives an empty
-        /// extension and returns false.
+        /// Extension matching is case-insensitive; a null or extensionless string returns false.
         /// </summary>
         public static bool IsImage(this string url) 
         {
-            return new[]{ ".jpg", ".png", ".jpeg", ".bmp", ".jfif" }.Contains(Path.GetExtension(url).ToLower());
+            return new[]{ ".jpg", ".png", ".jpeg", ".bmp", ".jfif" }.Contains(Path.GetExtension(url)?.ToLower());
         }
         
         public static bool IsMovie(this string url) 
         {
-            return new[]{ ".mov", ".avi", ".mp4", ".m4v", ".wmv" }.Contains(Path.GetExtension(url).ToLower());
+            return new[]{ ".mov", ".avi", ".mp4", ".m4v", ".wmv" }.Contains(Path.GetExtension(url)?.ToLower());
         }
 
         public static bool IsPdf(this string url)
         {
-            return new[] { ".pdf" }.Contains(Path.GetExtension(url).ToLower());
+            return new[] { ".pdf" }.Contains(Path.GetExtension(url)?.ToLower());
         }
         
         /// <summary>
-        /// Only absolute http or https URLs count; a URL with no extension is treated as a page,
-        /// while one with any other extension is rejected.
+        /// Only absolute http or https URLs count; a URL whose path has no extension, such as a
+        /// site's root, is treated as a page, while one with any other extension is rejected.
         /// </summary>
         public static bool IsWebSite(this string url)
         {
             // Valid Extensions
-            var extension = Path.GetExtension(url).ToLower();
+            var extension = Path.GetExtension(url)?.ToLower();
             var validExtensions = new[]{".html", ".htm", ".php", ".aspx", ".asp" };
             
             // URI valid check
             if (Uri.TryCreate(url, UriKind.Absolute, out var uriResult) && (uriResult.Scheme == Uri.UriSchemeHttp || uriResult.Scheme == Uri.UriSchemeHttps))
             {
                 // If no extension, or a valid website page extensions
-                return !Path.HasExtension(url) || validExtensions.Contains(extension);
+                return !Path.HasExtension(uriResult.AbsolutePath) || validExtensions.Contains(extension);
             }
             
             return false;

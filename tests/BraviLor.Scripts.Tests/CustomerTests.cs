@@ -24,9 +24,11 @@ namespace BraviLor.Scripts.Tests
 
             var created = await customers.CreateCustomer("ann@example.com", "Ann", "Lee", KeyOne);
             var repeated = await customers.CreateCustomer("ann@example.com", "Ann", "Lee", KeyOne);
+            var unauthorised = await customers.CreateCustomer("al@example.com", "Al", "Day", "unknown-key");
 
             Assert.True(created.IsSuccessful);
             Assert.False(repeated.IsSuccessful);
+            Assert.False(unauthorised.IsSuccessful);
             Assert.Equal("A customer with the email ann@example.com is already registered.", repeated.ErrorMessage);
         }
 

@@ -18,6 +18,7 @@ namespace BraviLor.Scripts.Tests
             Assert.True("tour.mp4".IsMovie());
             Assert.True("brochure.pdf".IsPdf());
             Assert.True("https://example.com/area".IsWebSite());
+            Assert.True("https://example.com".IsWebSite());
             Assert.True("http://example.com/area.html".IsWebSite());
             Assert.False("https://example.com/brochure.pdf".IsWebSite());
             Assert.False("example.com/area".IsWebSite());

@@ -43,11 +43,11 @@ namespace BraviLor.Scripts.Utilities.Download
         {
             var devInfo = _appViewModel.ActiveDevelopmentInfo;
             var json = JsonConvert.SerializeObject(new { certificationUniqueName = devInfo.Id, registrationKey = devInfo.RegistrationKey });
-            // The same content object is posted on every attempt.
-            var content = new StringContent(json, Encoding.UTF8, "application/json");
-            
+
             for (var attempt = 0; attempt < attempts; attempt++)
             {
+                // A new content object each attempt, as a sent one may be disposed.
+                var content = new StringContent(json, Encoding.UTF8, "application/json");
                 Debug.Log($"Authenticating with the server: (Attempt {attempt + 1} of {attempts}.)");
                 var authResponse = await Post("AssetsApi/authenticate", content);
                 if (authResponse.IsSuccessStatusCode)
