@@ -104,7 +104,7 @@ namespace BraviLor.Scripts.Utilities.Download
             var devInfo = _appViewModel.ActiveDevelopmentInfo;
             // Items missing from the server's reply keep their previous size; the token is not
             // passed to the request.
-            var requestUri = $"{"AssetsApi/get-sizes"}/{devInfo.Id}";
+            var requestUri = $"AssetsApi/get-sizes/{devInfo.Id}";
             var response = await Post(requestUri, content);
             if (!response.IsSuccessStatusCode)
             {

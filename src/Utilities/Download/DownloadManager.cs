@@ -50,8 +50,7 @@ namespace BraviLor.Scripts.Utilities.Download
 
                 // Only failed results are returned by Download, so an empty sequence means every
                 // item succeeded.
-                var contentToken = results.Any();
-                if (!contentToken)
+                if (!results.Any())
                 {
                     return true;
                 }
