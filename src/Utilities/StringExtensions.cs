@@ -46,8 +46,8 @@ namespace BraviLor.Scripts.Utilities
         }
         
         /// <summary>
-        /// Uses binary units: 1536 gives "1.5KB"? No decimals for KB, so 1536 gives "2KB"; 1572864
-        /// gives "1.5MB" and GB shows two decimals.
+        /// Uses binary units: KB shows no decimals, so 1536 gives "2KB"; 1572864 gives "1.5MB" and
+        /// GB shows two decimals.
         /// </summary>
         public static string BytesToString(this long bytes)
         {
